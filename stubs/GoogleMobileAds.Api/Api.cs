@@ -1,0 +1,17 @@
+// Stand-in for the ads SDK's types that src/GoogleMobileAds/Common names; no job calls them.
+using System;
+
+namespace GoogleMobileAds.Api
+{
+    public class AdRequest
+    {
+    }
+
+    public class AdFailedToLoadEventArgs : EventArgs
+    {
+    }
+
+    public class CustomNativeEventArgs : EventArgs
+    {
+    }
+}
