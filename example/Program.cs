@@ -159,7 +159,7 @@ public static class Program
                 Shown(go.GetComponent<Text>(), t => t.enabled ? "\"" + t.text + "\"" + (t.color.a < 1 ? " (dim)" : string.Empty) : null),
                 Shown(go.GetComponent<Image>(), i => i.overrideSprite != null ? "[" + i.overrideSprite.name + "]" : null),
                 Shown(go.GetComponent<Toggle>(), t => t.isOn ? "on" : "off"),
-                Shown(go.GetComponent<Button>(), b => b.interactable ? null : "(not interactable)"),
+                Shown(go.GetComponent<Button>(), b => b.interactable ? "(button)" : "(button, not interactable)"),
                 Shown(go.GetComponent<Dropdown>(), d => "<" + d.options.ElementAtOrDefault(d.value)?.text + ">"),
                 Shown(go.GetComponent<InputField>(), f => "input \"" + f.text + "\"" + (f.isFocused ? " (focused)" : string.Empty)),
                 Shown(go.GetComponent<ScrollRect>(), s => "scrolled to " + s.horizontalNormalizedPosition + ", content at x " + ((RectTransform)s.transform.GetChild(0)).anchoredPosition.x),

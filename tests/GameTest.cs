@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Reflection;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -81,14 +83,51 @@ public abstract class GameTest : IDisposable
     }
 
     /// <summary>
-    /// Types every word as it comes until the game-over popup shows.
+    /// Types every word as it comes, after the wrong letters given, until the game-over popup shows;
+    /// returns the words typed.
     /// </summary>
-    protected void PlayToWin()
+    protected List<string> PlayToWin(string wrongLetters = "")
     {
+        var typed = new List<string>();
         for (int i = 0; i < 2000 && Engine.Find("gameOverPopup") == null; i++)
         {
             WordView word = CurrentWord();
-            Run(word != null && word.Word.CanType ? "type " + word.Word.Text : "wait 0.1");
+            if (word != null && word.Word.CanType)
+            {
+                typed.Add(word.Word.Text);
+                Run("type " + wrongLetters + word.Word.Text);
+            }
+            else
+            {
+                Run("wait 0.1");
+            }
+        }
+        Run("wait 1");
+        return typed;
+    }
+
+    protected static string Shown(string path)
+    {
+        return Engine.Find(path).GetComponent<Text>().text;
+    }
+
+    protected static T Field<T>(object target, string name)
+    {
+        return (T)target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
+    }
+
+    /// <summary>
+    /// Changes the stored rows of one table before the next start.
+    /// </summary>
+    protected static void Change<T>(Action<T> change) where T : new()
+    {
+        using (DataContext db = Data())
+        {
+            foreach (T row in db.Table<T>().ToList())
+            {
+                change(row);
+                db.Update(row);
+            }
         }
     }
 

@@ -12,7 +12,7 @@ namespace UnityEngine
     {
         internal bool destroyed;
 
-        public string name { get; set; }
+        public virtual string name { get; set; }
 
         /// <summary>
         /// A destroyed object compares equal to null, as the engine's objects do.
@@ -194,6 +194,15 @@ namespace UnityEngine
     public class Component : Object
     {
         public GameObject gameObject { get; internal set; }
+
+        /// <summary>
+        /// A component's name is its object's.
+        /// </summary>
+        public override string name
+        {
+            get { return gameObject.name; }
+            set { gameObject.name = value; }
+        }
 
         public Transform transform
         {
