@@ -13,9 +13,12 @@ public class PlayTests : GameTest
             db.DeleteAll<SpecialProbability>();
         }
         OpenLevel(1);
-        Assert.Contains("word \"", Screen());
-        PlayToWin();
-
+        WordView first = CurrentWord();
+        Run("type #");
+        Assert.Equal("Size", first.Letters[0].GetComponent<Animator>().lastTrigger);
+        Run("type " + first.Word.Text.ToUpper());
+        Assert.Equal("1", Shown("statsPanel/score"));
+        Assert.All(PlayToWin(), word => Assert.True(word.Length <= 4));
         string screen = Screen();
         Assert.Contains("winText: \"Victory\"", screen);
         Assert.Contains("levelText: \"Level 1\"", screen);
@@ -24,8 +27,25 @@ public class PlayTests : GameTest
         Level stored = Data().Levels[0];
         Assert.Equal(3, stored.UnlockState);
         Assert.Equal(10, stored.WordsPopped);
+        Assert.Equal(1, stored.LettersMissed);
         Assert.True(stored.WordsPerMin > 0);
-        Assert.Contains("scoreText: \"" + stored.WordsPerMin.ToString("N1"), screen.Replace("defaultLevelPanel/score", "scoreText"));
+        Assert.Equal(stored.WordsPerMin.ToString("N1"), Shown("defaultLevelPanel/score"));
+
+        // Accents are ignored; a language without words gets English ones.
+        Change<Preferences>(p => p.CurrentLanguage = SystemLanguage.French);
+        Restart();
+        OpenLevel(1);
+        Word french = CurrentWord().Word;
+        Assert.Equal(SystemLanguage.French, french.Language);
+        Run("type " + french.Text.RemoveDiacritics());
+        Assert.Equal("1", Shown("statsPanel/score"));
+        using (DataContext db = Data())
+        {
+            db.Table<Word>().Delete(w => w.Language == SystemLanguage.French);
+        }
+        Restart();
+        OpenLevel(1);
+        Assert.Equal(SystemLanguage.English, CurrentWord().Word.Language);
     }
 }
 

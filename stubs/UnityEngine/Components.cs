@@ -13,6 +13,7 @@ namespace UnityEngine
         public Dictionary<string, (float time, string message)[]> clips = new Dictionary<string, (float, string)[]>();
         public bool unscaledTime;
         internal Dictionary<string, bool> bools = new Dictionary<string, bool>();
+        internal string lastTrigger;
         (float time, string message)[] playing;
         float elapsed;
         int next;
@@ -21,11 +22,13 @@ namespace UnityEngine
         {
             base.ResetState();
             bools = new Dictionary<string, bool>();
+            lastTrigger = null;
             playing = null;
         }
 
         public void SetTrigger(string name)
         {
+            lastTrigger = name;
             Play(name);
         }
 
