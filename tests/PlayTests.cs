@@ -249,6 +249,8 @@ public class GameSceneTests : GameTest
         Run("tap Canvas OnBackToMenu", "tap confirmPopup OnYesButton", "wait 0.1");
         Run("tap Canvas OnPlayButton", "tap trialLevelView StartLevel", "tap trialLevelInfoPopup ShowStats");
         Assert.Equal(time.ToString("N1"), Shown("trialStatisticsPopup/currentStatsPanel/time/time"));
+        Run("tap trialStatisticsPopup Close", "tap Pos_0/levelView StartLevel", "tap levelInfoPopup Play", "wait 3.5");
+        Assert.DoesNotContain("statsPanel/timer", Screen());
     }
 
     [Fact]
