@@ -160,7 +160,7 @@ public static class Program
                 Shown(go.GetComponent<Image>(), i => i.overrideSprite != null ? "[" + i.overrideSprite.name + "]" : null),
                 Shown(go.GetComponent<Toggle>(), t => t.isOn ? "on" : "off"),
                 Shown(go.GetComponent<Button>(), b => b.interactable ? "(button)" : "(button, not interactable)"),
-                Shown(go.GetComponent<Dropdown>(), d => "<" + d.options.ElementAtOrDefault(d.value)?.text + ">"),
+                Shown(go.GetComponent<Dropdown>(), d => "<" + (d.options.Count > 0 ? d.options[d.value].text : string.Empty) + ">"),
                 Shown(go.GetComponent<InputField>(), f => "input \"" + f.text + "\"" + (f.isFocused ? " (focused)" : string.Empty)),
                 Shown(go.GetComponent<ScrollRect>(), s => "scrolled to " + s.horizontalNormalizedPosition + ", content at x " + ((RectTransform)s.transform.GetChild(0)).anchoredPosition.x),
             }.Where(s => s != null));
