@@ -168,8 +168,9 @@ public static class Program
             {
                 WordView word = child.GetComponent<WordView>();
                 Text[] letters = word.Letters.Select(l => l.transform.GetChild(0).GetComponent<Text>()).ToArray();
-                Console.WriteLine(Engine.PathOf(child.gameObject) + ": word \"" + string.Concat(letters.Select(t => t.enabled ? t.text : "_"))
-                                  + "\" at y " + (int)((RectTransform)child).anchoredPosition.y + (letters.Any(t => t.color.a >= 1) ? " (current)" : string.Empty));
+                Console.WriteLine(Engine.PathOf(child.gameObject) + ": word \"" + string.Concat(word.Letters.Select((l, i) => l.Popped ? "_" : letters[i].text))
+                                  + "\" at y " + (int)((RectTransform)child).anchoredPosition.y
+                                  + (word.Popped ? " (popped)" : letters.Any(t => t.color.a >= 1) ? " (current)" : string.Empty));
             }
             if (shown.Length > 0)
             {
