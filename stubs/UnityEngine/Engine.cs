@@ -54,7 +54,7 @@ namespace UnityEngine
             realtime += FrameTime;
             SceneManager.LoadPending();
 
-            List<Behaviour> behaviours = objects.ToList().SelectMany(g => g.components.OfType<Behaviour>()).ToList();
+            List<Behaviour> behaviours = objects.SelectMany(g => g.components.OfType<Behaviour>()).ToList();
             List<MonoBehaviour> scripts = behaviours.OfType<MonoBehaviour>().ToList();
             foreach (MonoBehaviour script in scripts.Where(s => !s.started))
             {

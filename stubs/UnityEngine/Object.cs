@@ -164,7 +164,12 @@ namespace UnityEngine
 
         public void SendMessage(string methodName)
         {
-            if (!components.OfType<MonoBehaviour>().ToList().Select(b => Engine.Call(b, methodName)).ToList().Contains(true))
+            bool received = false;
+            foreach (MonoBehaviour script in components.OfType<MonoBehaviour>().ToList())
+            {
+                received |= Engine.Call(script, methodName);
+            }
+            if (!received)
             {
                 Engine.Report(new MissingMethodException("SendMessage " + methodName + " has no receiver on " + name));
             }
