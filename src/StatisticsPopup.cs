@@ -20,8 +20,7 @@ public class StatisticsPanel : MonoBehaviour
     Vector2 otherStatsStartPos = Vector2.zero;
 
     /// <summary>
-    /// stars must not exceed the stars array length. Stars are only ever set active, never reset,
-    /// so reusing the panel with fewer stars leaves the old ones lit.
+    /// stars must not exceed the stars array length.
     /// </summary>
     public void SetupPopup(int stars, float wordsPerMin, float gameplayTime, int wordsPopped, int wordsMissed, 
                            int lettersPopped, int lettersMissed, bool isTimeTrial)
@@ -34,9 +33,9 @@ public class StatisticsPanel : MonoBehaviour
             otherStatsStartPos = otherStatsContainer.anchoredPosition;
         }
 
-        for (int i = 0; i < stars; i++)
+        for (int i = 0; i < this.stars.Length; i++)
         {
-            this.stars[i].sprite = activeStar;
+            this.stars[i].overrideSprite = i < stars ? activeStar : null;
         }
         this.wordsPerMin.text = wordsPerMin.ToString("N1");
         this.timeElapsed.text = gameplayTime.ToString("N1");

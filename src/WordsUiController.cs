@@ -51,7 +51,7 @@ public class WordsUiController : MonoBehaviour, IWordsUiHandler
     private List<WordView> wordViews;
     /// <summary>
     /// Maps each whole second of the gameplay timer to the pause time already added to the timer at
-    /// that second. LateUpdate uses it to advance the timer during a life-lost pause.
+    /// that second during the current life-lost pause. LateUpdate uses it to advance the timer then.
     /// </summary>
     private Dictionary<int, float> pausesDictionary = new Dictionary<int, float>();
     private List<NumberSpecialBubble> numberSpecials;
@@ -203,6 +203,7 @@ public class WordsUiController : MonoBehaviour, IWordsUiHandler
                 StopGameplay(false);
                 pauseButton.Hide(false);
                 wordOutOfAreaFramesCounter = 0;
+                pausesDictionary.Clear();
             }
         }
     }

@@ -56,6 +56,16 @@ public class RuleTests : GameTest
     }
 
     [Fact]
+    public void TheMenuStatisticsPopupLightsOnlyItsLevelsStars()
+    {
+        Change<Level>(l => l.UnlockState = l.Id == 1 ? 3 : l.Id == 2 ? 2 : 0);
+        Restart();
+        Run("tap Canvas OnPlayButton", "tap Pos_0/levelView StartLevel", "tap levelInfoPopup ShowStats", "tap statisticsPopup Close",
+            "tap Pos_1/levelView StartLevel", "tap levelInfoPopup ShowStats");
+        Assert.Equal(2, Screen().Split('\n').Count(l => l.Contains("statisticsPopup/currentStatsPanel/stars/star") && l.Contains("[activeStar]")));
+    }
+
+    [Fact]
     public void RecordsCompareStarsFirstAndTrialsKeepTheLongestTime()
     {
         NoRandomSpecials();
@@ -90,6 +100,25 @@ public class RuleTests : GameTest
             Assert.Equal(stored > 1, Data().TrialLevel.GameplayTime == stored);
             Assert.Equal(stored > 1, Engine.Find("trialTrophyIcon") == null);
         }
+    }
+
+    [Fact]
+    public void TwoLifeLostPausesInOneSecondKeepTheTimerCountingForward()
+    {
+        // The second word falls out about half a second after the first pause ends.
+        Change<TrialLevel>(t => t.IntervalSeconds = 0.6f);
+        NoRandomSpecials();
+        Run("tap Canvas OnPlayButton", "tap trialLevelView StartLevel", "tap trialLevelInfoPopup Play", "wait 3.5");
+        WordsUiController ui = Engine.Find("Canvas").GetComponent<WordsUiController>();
+        float last = 0;
+        for (int i = 0; i < 60 * 60 && Engine.Find("gameOverPopup") == null; i++)
+        {
+            Engine.Step();
+            Assert.True(Field<float>(ui, "timer") >= last);
+            last = Field<float>(ui, "timer");
+        }
+        Run("wait 1");
+        Assert.True(Data().TrialLevel.GameplayTime > 21);
     }
 
     [Fact]
