@@ -137,6 +137,14 @@ public class MenuTests : GameTest
         Assert.DoesNotContain("music playing", screen);
         Run("set musicToggle on");
         Assert.Contains("music playing: menuMusic", Screen());
+
+        Run("tap settingsPopup Close", "key Escape");
+        Assert.Contains("confirmPopup/text: \"Voulez-vous quitter le jeu ?\"", Screen());
+        Run("tap confirmPopup OnNoButton");
+        OpenLevel(1);
+        List<string> french = Data().Words.Where(w => w.Language == SystemLanguage.French).Select(w => w.Text).ToList();
+        Assert.All(PlayToWin(), word => Assert.Contains(word, french));
+        Assert.Equal(10, Data().Levels[0].WordsPopped);
     }
 
     [Fact]
@@ -144,16 +152,16 @@ public class MenuTests : GameTest
     {
         Run("tap Canvas HelpPressed");
         var pages = (RectTransform)Engine.Find("helpPopup/scroll/pages").transform;
-        Assert.Equal(615, pages.anchoredPosition.x);
+        Assert.Equal(410, pages.anchoredPosition.x);
         Run("tap helpPopup ScrollLeft", "wait 0.5");
-        Assert.Equal(615, pages.anchoredPosition.x);
-        foreach (float x in new[] { 205f, -205f, -615f, -615f })
+        Assert.Equal(410, pages.anchoredPosition.x);
+        foreach (float x in new[] { 0f, -410f, -410f })
         {
             Run("tap helpPopup ScrollRight", "wait 0.5");
             Assert.Equal(x, pages.anchoredPosition.x, 2);
         }
         Run("tap helpPopup ScrollLeft", "wait 0.5");
-        Assert.Equal(-205, pages.anchoredPosition.x, 2);
+        Assert.Equal(0, pages.anchoredPosition.x, 2);
         Run("tap helpPopup Close");
         Assert.Null(Engine.Find("helpPopup"));
     }
