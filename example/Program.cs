@@ -142,7 +142,13 @@ public static class Program
         else
         {
             Dropdown dropdown = go.GetComponent<Dropdown>();
-            Engine.Invoke(() => dropdown.value = dropdown.options.FindIndex(o => o.text == value));
+            int index = dropdown.options.FindIndex(o => o.text == value);
+            if (index < 0)
+            {
+                Console.WriteLine("No option " + value + " at " + path);
+                return;
+            }
+            Engine.Invoke(() => dropdown.value = index);
         }
         Engine.Step();
     }
@@ -168,9 +174,10 @@ public static class Program
             {
                 WordView word = child.GetComponent<WordView>();
                 Text[] letters = word.Letters.Select(l => l.transform.GetChild(0).GetComponent<Text>()).ToArray();
-                Console.WriteLine(Engine.PathOf(child.gameObject) + ": word \"" + string.Concat(word.Letters.Select((l, i) => l.Popped ? "_" : letters[i].text))
+                Console.WriteLine(Engine.PathOf(child.gameObject) + ": word \"" + string.Concat(word.Letters.Select((l, i) => l.Popped ? "_" : letters[i].text + Special(l.Image)))
                                   + "\" at y " + (int)((RectTransform)child).anchoredPosition.y
-                                  + (word.Popped ? " (popped)" : letters.Any(t => t.color.a >= 1) ? " (current)" : string.Empty));
+                                  + (word.Popped ? " (popped)" : letters.Any(t => t.color.a >= 1) ? " (current)" : string.Empty)
+                                  + (word.GetComponent<Animator>().GetBool("Shake") ? " (shaking)" : string.Empty));
             }
             if (shown.Length > 0)
             {
@@ -181,6 +188,14 @@ public static class Program
         {
             Console.WriteLine("music playing: " + source.clip.name);
         }
+    }
+
+    /// <summary>
+    /// The name of a sprite a letter bubble shows instead of the plain bubble, in brackets.
+    /// </summary>
+    static string Special(Image image)
+    {
+        return image.overrideSprite != image.sprite ? "[" + image.overrideSprite.name + "]" : string.Empty;
     }
 
     static string Shown<T>(T component, Func<T, string> show) where T : class

@@ -37,6 +37,12 @@ namespace UnityEngine
             bools[name] = value;
         }
 
+        public bool GetBool(string name)
+        {
+            bool value;
+            return bools.TryGetValue(name, out value) && value;
+        }
+
         internal override void OnEnabled()
         {
             Play("");
