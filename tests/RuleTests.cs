@@ -7,9 +7,9 @@ using Xunit;
 /// </summary>
 public class RuleTests : GameTest
 {
-    int StarsShown()
+    int StarsShown(string path = "defaultLevelPanel/star")
     {
-        return Screen().Split('\n').Count(l => l.Contains("defaultLevelPanel/star") && l.Contains("[activeStar]"));
+        return Screen().Split('\n').Count(l => l.Contains(path) && l.Contains("[activeStar]"));
     }
 
     void WaitForLifeLost()
@@ -62,7 +62,7 @@ public class RuleTests : GameTest
         Restart();
         Run("tap Canvas OnPlayButton", "tap Pos_0/levelView StartLevel", "tap levelInfoPopup ShowStats", "tap statisticsPopup Close",
             "tap Pos_1/levelView StartLevel", "tap levelInfoPopup ShowStats");
-        Assert.Equal(2, Screen().Split('\n').Count(l => l.Contains("statisticsPopup/currentStatsPanel/stars/star") && l.Contains("[activeStar]")));
+        Assert.Equal(2, StarsShown("statisticsPopup/currentStatsPanel/stars/star"));
     }
 
     [Fact]
