@@ -15,6 +15,8 @@ public class HelpPopup : MonoBehaviour
 	{
 		// Starts at the left end: x runs from +width/2 to -width/2.
 		container.anchoredPosition = new Vector2(container.rect.width / 2, container.anchoredPosition.y);
+		// Closing mid-move stops the coroutine before it clears the flag, so it is cleared here.
+		scrolling = false;
 	}
 	
 	public void ScrollRight()

@@ -168,6 +168,11 @@ public class MenuUiController : MonoBehaviour, IMenuUiHandler
                 infoPopup.GetComponent<ConfirmPopup>().OnNoButton();
                 return;
             }
+            else if (confirmPopup.gameObject.activeInHierarchy)
+            {
+                confirmPopup.OnNoButton();
+                return;
+            }
             else if (mainScreen.activeInHierarchy && !settingsPopup.gameObject.activeInHierarchy)
             {
                 AudioManager.Instance.PlayEffect(SoundEffect.ButtonSound);

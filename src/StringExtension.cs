@@ -26,11 +26,12 @@ public static class StringExtension
         }
         return (sb.ToString().Normalize(NormalizationForm.FormC));
     }
+    private static readonly System.Random random = new System.Random();
+
     public static char GetRandomCharacter(this string text)
     {
         // Text must not be empty: Next(0) returns 0, and indexing an empty string throws.
-        var r = new System.Random();
-        var randomIndex = r.Next(text.Length);
+        var randomIndex = random.Next(text.Length);
         return text[randomIndex];
     }
 }

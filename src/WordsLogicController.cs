@@ -320,7 +320,7 @@ public partial class WordsLogicController
 
             // Speech is attempted only when a voice exists for the culture whose English name
             // matches the enum name.
-            if (preferences.Voice && Speaker.isVoiceForCultureAvailable(GetCultureDefualt(Localization.Instance.CurrentLanguage).TwoLetterISOLanguageName))
+            if (preferences.Voice && GetCultureDefualt(Localization.Instance.CurrentLanguage) != null && Speaker.isVoiceForCultureAvailable(GetCultureDefualt(Localization.Instance.CurrentLanguage).TwoLetterISOLanguageName))
             {
                 Speaker.Speak(currentWord.Text, null, Speaker.VoiceForCulture(GetCultureDefualt(Localization.Instance.CurrentLanguage).TwoLetterISOLanguageName, 0, string.Empty));
             }
@@ -516,14 +516,14 @@ public partial class WordsLogicController
             }
             else if (stars == currentLevel.UnlockState && Math.Abs(currentLevel.WordsPerMin - wordsPerMinute) < 0.001
                                                         && Math.Abs(currentLevel.LettersPerMin - lettersPerMinute) < 0.001
-                                                        && poppedWordsCount > currentLevel.WordsPopped)
+                                                        && score > currentLevel.WordsPopped)
             {
                 UpdateStats(stars, wordsPerMinute, lettersPerMinute, gameplayTime);
                 statsUpdated = true;
             }
             else if (stars == currentLevel.UnlockState && Math.Abs(currentLevel.WordsPerMin - wordsPerMinute) < 0.001
                                                         && Math.Abs(currentLevel.LettersPerMin - lettersPerMinute) < 0.001 
-                                                        && currentLevel.WordsPopped == poppedWordsCount
+                                                        && currentLevel.WordsPopped == score
                                                         && poppedLettersCount > currentLevel.LettersPopped)
             {
                 UpdateStats(stars, wordsPerMinute, lettersPerMinute, gameplayTime);

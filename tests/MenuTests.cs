@@ -164,6 +164,11 @@ public class MenuTests : GameTest
         Assert.Equal(0, pages.anchoredPosition.x, 2);
         Run("tap helpPopup Close");
         Assert.Null(Engine.Find("helpPopup"));
+
+        // Closed in the middle of a move, it still pages when opened again.
+        Run("tap Canvas HelpPressed", "tap helpPopup ScrollRight", "tap helpPopup Close",
+            "tap Canvas HelpPressed", "tap helpPopup ScrollRight", "wait 0.5");
+        Assert.Equal(0, pages.anchoredPosition.x, 2);
     }
 
     [Fact]
