@@ -320,9 +320,10 @@ public partial class WordsLogicController
 
             // Speech is attempted only when a voice exists for the culture whose English name
             // matches the enum name.
-            if (preferences.Voice && GetCultureDefualt(Localization.Instance.CurrentLanguage) != null && Speaker.isVoiceForCultureAvailable(GetCultureDefualt(Localization.Instance.CurrentLanguage).TwoLetterISOLanguageName))
+            System.Globalization.CultureInfo culture = preferences.Voice ? GetCultureDefualt(Localization.Instance.CurrentLanguage) : null;
+            if (culture != null && Speaker.isVoiceForCultureAvailable(culture.TwoLetterISOLanguageName))
             {
-                Speaker.Speak(currentWord.Text, null, Speaker.VoiceForCulture(GetCultureDefualt(Localization.Instance.CurrentLanguage).TwoLetterISOLanguageName, 0, string.Empty));
+                Speaker.Speak(currentWord.Text, null, Speaker.VoiceForCulture(culture.TwoLetterISOLanguageName, 0, string.Empty));
             }
         }
         else
