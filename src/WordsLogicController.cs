@@ -242,7 +242,7 @@ public partial class WordsLogicController
     private void LetterTyped(string letterString)
     {
         // A space on its own is ignored so it never counts as a mistyped letter.
-        if (letterString.Equals(" "))
+        if (letterString.Equals(StringResources.WhiteSpaceString))
         {
             return;
         }
@@ -251,13 +251,13 @@ public partial class WordsLogicController
         string letter = letterString.Last<char>().ToString();
         // Eastern Arabic digits are accepted as number input, and their index in this string gives
         // their value.
-        bool isArabNumber = "٠١٢٣٤٥٦٧٨٩".ToLower().Contains(letter.ToLower());
+        bool isArabNumber = StringResources.ArabicNumbers.ToLower().Contains(letter.ToLower());
 
-        if (Regex.IsMatch(letter, "[0-9]") || isArabNumber)
+        if (Regex.IsMatch(letter, StringResources.NumbersRegex) || isArabNumber)
         {
             int number = wordsUiHandler.GetNumberSpecial();
 
-            int chosenNumber = isArabNumber ? "٠١٢٣٤٥٦٧٨٩".IndexOf(letter) : int.Parse(letter);
+            int chosenNumber = isArabNumber ? StringResources.ArabicNumbers.IndexOf(letter) : int.Parse(letter);
 
             // A number special fires only when a digit typed matches the number shown; a mismatch
             // falls through to normal typing.

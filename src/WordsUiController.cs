@@ -232,7 +232,7 @@ public class WordsUiController : MonoBehaviour, IWordsUiHandler
 
     public void ClearInputField()
     {
-        inputField.text = " "; // needs to add a space to input field
+        inputField.text = StringResources.WhiteSpaceString; // needs to add a space to input field
     }
 
     /// <summary>
