@@ -14,7 +14,7 @@ public partial class WordsLogicController
             return;
         }
 
-        string letter = text.Last<char>().ToString();
+        string letter = text.Last().ToString();
         string wordText = currentWord.Text.ToLower().RemoveDiacritics();
         int index = progressString.Length;
 

@@ -248,7 +248,7 @@ public partial class WordsLogicController
         }
 
         // Only the last character of the input is checked against specials.
-        string letter = letterString.Last<char>().ToString();
+        string letter = letterString.Last().ToString();
         // Eastern Arabic digits are accepted as number input, and their index in this string gives
         // their value.
         bool isArabNumber = StringResources.ArabicNumbers.ToLower().Contains(letter.ToLower());
@@ -344,10 +344,7 @@ public partial class WordsLogicController
     /// </summary>
     private System.Globalization.CultureInfo GetCultureDefualt(SystemLanguage language)
     {
-        System.Globalization.CultureInfo customCulture =
-        System.Globalization.CultureInfo.GetCultures(System.Globalization.CultureTypes.AllCultures).FirstOrDefault(x => x.EnglishName == System.Enum.GetName(language.GetType(), language));
-
-        return customCulture;
+        return System.Globalization.CultureInfo.GetCultures(System.Globalization.CultureTypes.AllCultures).FirstOrDefault(x => x.EnglishName == System.Enum.GetName(language.GetType(), language));
     }
 
     private void WordOutOfArea(bool alreadyPopped)
@@ -384,7 +381,7 @@ public partial class WordsLogicController
     {
         gameEnded = true;
         // Divides by lettersTotalCount, so an empty word list gives NaN or infinity.
-        float errorRate = (float)missedLettersCount / (float)lettersTotalCount * 100;
+        float errorRate = (float)missedLettersCount / lettersTotalCount * 100;
         int stars = 0;
 
         if (lifesCount > 0)
@@ -641,7 +638,7 @@ public partial class WordsLogicController
                     return false;
                 }
 
-                float randomPercent = (float)random / (float)parameters.Threshold;
+                float randomPercent = (float)random / parameters.Threshold;
 
                 if (positive)
                 {
@@ -664,8 +661,7 @@ public partial class WordsLogicController
 
     private Level GetNextLevel()
     {
-        Level lvl = dataContext.Levels.FirstOrDefault(l => l.Id == currentLevel.Id + 1);
-        return lvl;
+        return dataContext.Levels.FirstOrDefault(l => l.Id == currentLevel.Id + 1);
     }
 
     private bool IsNoAds()

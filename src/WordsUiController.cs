@@ -726,8 +726,7 @@ public class WordsUiController : MonoBehaviour, IWordsUiHandler
         // Half the leftover width on each side, e.g. width 500 and size 100 allow offsets from
         // -200 to 200.
         var offsetBounds = (screenWidth - size) / 2;
-        float offset = UnityEngine.Random.Range(-offsetBounds, offsetBounds);
-        return offset;
+        return UnityEngine.Random.Range(-offsetBounds, offsetBounds);
     }
 
     private void StopWords()
