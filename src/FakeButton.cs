@@ -15,7 +15,7 @@ public class FakeButton : MonoBehaviour
 		// state.
 		if (gameObject.activeInHierarchy)
 		{
-			StartCoroutine(Unckick());
+			StartCoroutine(Unclick());
 		}
 	}
 
@@ -43,7 +43,7 @@ public class FakeButton : MonoBehaviour
 		gameObject.SetActive(true);
 	}
 
-	IEnumerator Unckick()
+	IEnumerator Unclick()
 	{
 		// Realtime wait, so the 0.1 s flash still ends when Time.timeScale is zero.
 		yield return new WaitForSecondsRealtime(0.1f);

@@ -18,5 +18,5 @@ public class LevelsParameters
     public int ToLevel { get; set; }
 
     [Column("MaxWordLenght")]
-    public int MaxWordLenght { get; set; }
+    public int MaxWordLength { get; set; }
 }

@@ -20,7 +20,7 @@ public class MenuLogicController
         this.dataContext = dataContext;
         this.menuUiHandler = menuUiHandler;
         this.menuUiHandler.BestWordsPerMinuteEventHandler += GetBestWordsPerMinute;
-        this.menuUiHandler.GetPreferencesEventHandler += GetPrefernces;
+        this.menuUiHandler.GetPreferencesEventHandler += GetPreferences;
         this.menuUiHandler.SavePreferencesEventHandler += SavePreferences;
         this.menuUiHandler.NoAdsActivatedEventHandler += DisableAds;
 
@@ -93,7 +93,7 @@ public class MenuLogicController
         return levels.Max(lvl => lvl.WordsPerMin);
     }
 
-    private Preferences GetPrefernces()
+    private Preferences GetPreferences()
     {
         return dataContext.Preferences;
     }
@@ -130,7 +130,7 @@ public class MenuLogicController
     ~MenuLogicController()
     {
         menuUiHandler.BestWordsPerMinuteEventHandler -= GetBestWordsPerMinute;
-        menuUiHandler.GetPreferencesEventHandler -= GetPrefernces;
+        menuUiHandler.GetPreferencesEventHandler -= GetPreferences;
         menuUiHandler.SavePreferencesEventHandler -= SavePreferences;
         menuUiHandler.NoAdsActivatedEventHandler -= DisableAds;
     }

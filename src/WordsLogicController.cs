@@ -14,12 +14,12 @@ public partial class WordsLogicController
     private readonly int starsCount = 3;
     /// <summary>
     /// Base falling-special interval in seconds, raised by fallingExtrasIncrement per level and
-    /// capped at fallingExtarasMaxInterval.
+    /// capped at fallingExtrasMaxInterval.
     /// </summary>
     private readonly float fallingExtrasInterval = 10.0f;
-    private readonly float fallingExtarasMaxInterval = 20.0f;
+    private readonly float fallingExtrasMaxInterval = 20.0f;
     private readonly float fallingExtrasIncrement = 0.35f;
-    private readonly int timeTrialWordMaxLenght = 8;
+    private readonly int timeTrialWordMaxLength = 8;
     /// <summary>
     /// Seconds between time-trial difficulty steps.
     /// </summary>
@@ -130,13 +130,13 @@ public partial class WordsLogicController
 
                 if (lp != null)
                 {
-                    int maxWordLenght = lp.MaxWordLenght;
-                    List<Word> words = this.dataContext.Words.Where(w => w.Text.Length <= maxWordLenght && w.Language == Localization.Instance.CurrentLanguage).ToList();
+                    int maxWordLength = lp.MaxWordLength;
+                    List<Word> words = this.dataContext.Words.Where(w => w.Text.Length <= maxWordLength && w.Language == Localization.Instance.CurrentLanguage).ToList();
 
                     // Falls back to English words when the current language has none short enough.
                     if (words.Count == 0)
                     {
-                        words = this.dataContext.Words.Where(w => w.Text.Length <= maxWordLenght && w.Language == SystemLanguage.English).ToList();
+                        words = this.dataContext.Words.Where(w => w.Text.Length <= maxWordLength && w.Language == SystemLanguage.English).ToList();
                     }
 
                     wordsCollection = words.GetRandomElements(level.WordsCount);
@@ -150,7 +150,7 @@ public partial class WordsLogicController
         {
             // Time trial uses every short word of the current language in random order, so the
             // count is not bounded by the level.
-            List<Word> words = this.dataContext.Words.Where(w => w.Language == Localization.Instance.CurrentLanguage && w.Text.Length <= timeTrialWordMaxLenght).ToList();
+            List<Word> words = this.dataContext.Words.Where(w => w.Language == Localization.Instance.CurrentLanguage && w.Text.Length <= timeTrialWordMaxLength).ToList();
             wordsCollection = words.GetRandomElements(words.Count);
             LoadPreferences(level);
             // Difficulty only starts rising after the countdown has finished.
@@ -179,9 +179,9 @@ public partial class WordsLogicController
             fallingInterval = preferences.MinInterval;
         }
 
-        if (currentExtrasInterval + fallingExtrasIncrement > fallingExtarasMaxInterval)
+        if (currentExtrasInterval + fallingExtrasIncrement > fallingExtrasMaxInterval)
         {
-            extrasInterval = fallingExtarasMaxInterval;
+            extrasInterval = fallingExtrasMaxInterval;
         }
         else
         {
@@ -227,9 +227,9 @@ public partial class WordsLogicController
         // 20.
         float lvlIncrement = fallingExtrasInterval + (currentLevel.Id - 1) * fallingExtrasIncrement;
 
-        if (lvlIncrement > fallingExtarasMaxInterval)
+        if (lvlIncrement > fallingExtrasMaxInterval)
         {
-            lvlIncrement = fallingExtarasMaxInterval;
+            lvlIncrement = fallingExtrasMaxInterval;
         }
 
         wordsUiHandler.DisplayFallingSpecials(specialParameters, lvlIncrement);
@@ -320,7 +320,7 @@ public partial class WordsLogicController
 
             // Speech is attempted only when a voice exists for the culture whose English name
             // matches the enum name.
-            System.Globalization.CultureInfo culture = preferences.Voice ? GetCultureDefualt(Localization.Instance.CurrentLanguage) : null;
+            System.Globalization.CultureInfo culture = preferences.Voice ? GetCultureDefault(Localization.Instance.CurrentLanguage) : null;
             if (culture != null && Speaker.isVoiceForCultureAvailable(culture.TwoLetterISOLanguageName))
             {
                 Speaker.Speak(currentWord.Text, null, Speaker.VoiceForCulture(culture.TwoLetterISOLanguageName, 0, string.Empty));
@@ -342,7 +342,7 @@ public partial class WordsLogicController
     /// <summary>
     /// Returns null when no culture's English name equals the SystemLanguage name.
     /// </summary>
-    private System.Globalization.CultureInfo GetCultureDefualt(SystemLanguage language)
+    private System.Globalization.CultureInfo GetCultureDefault(SystemLanguage language)
     {
         return System.Globalization.CultureInfo.GetCultures(System.Globalization.CultureTypes.AllCultures).FirstOrDefault(x => x.EnglishName == System.Enum.GetName(language.GetType(), language));
     }

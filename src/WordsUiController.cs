@@ -249,7 +249,7 @@ public class WordsUiController : MonoBehaviour, IWordsUiHandler
         this.fallSpeed = fallSpeed;
         this.intervalSeconds = intervalSeconds;
 
-        lastWordViewGenerationCoroutine = WordViewsGenerationCouroutine(words);
+        lastWordViewGenerationCoroutine = WordViewsGenerationCoroutine(words);
         StartCoroutine(lastWordViewGenerationCoroutine);
     }
 
@@ -371,7 +371,7 @@ public class WordsUiController : MonoBehaviour, IWordsUiHandler
         {
             StopCoroutine(lastWordViewGenerationCoroutine);
             wordsGenerationIndex++;
-            lastWordViewGenerationCoroutine = WordViewsGenerationCouroutine(words);
+            lastWordViewGenerationCoroutine = WordViewsGenerationCoroutine(words);
             StartCoroutine(lastWordViewGenerationCoroutine);
         }
     }
@@ -610,7 +610,7 @@ public class WordsUiController : MonoBehaviour, IWordsUiHandler
     /// Each run spawns one word, waits intervalSeconds of scaled time, then starts the next link.
     /// Pauses therefore delay spawning. The chain ends when words run out or the game is over.
     /// </summary>
-    private IEnumerator WordViewsGenerationCouroutine(List<Word> words)
+    private IEnumerator WordViewsGenerationCoroutine(List<Word> words)
     {
         if (wordsGenerationIndex < words.Count && !gameOver)
         {
@@ -626,7 +626,7 @@ public class WordsUiController : MonoBehaviour, IWordsUiHandler
             yield return new WaitForSeconds(intervalSeconds);
 
             wordsGenerationIndex++;
-            lastWordViewGenerationCoroutine = WordViewsGenerationCouroutine(words);
+            lastWordViewGenerationCoroutine = WordViewsGenerationCoroutine(words);
             StartCoroutine(lastWordViewGenerationCoroutine);
         }
         yield return null;
