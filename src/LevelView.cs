@@ -44,8 +44,8 @@ public class LevelView : MonoBehaviour
 		color.a = 255;
 		image.color = color;
 
-		var color2 = text.color;
-		color2.a = 255;
-		text.color = color2;
+		var textColor = text.color;
+		textColor.a = 255;
+		text.color = textColor;
 	}
 }

@@ -3,7 +3,7 @@ using UnityEngine.UI;
 
 public class MaliciousWordView : WordView 
 {
-	Sprite popAllLetterSprite;
+	Sprite maliciousLetterSprite;
 
 	int maliciousLetterIndex;
 

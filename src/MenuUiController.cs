@@ -463,10 +463,10 @@ public class MenuUiController : MonoBehaviour, IMenuUiHandler
     /// </summary>
     void SetScrollPosition(LevelView level)
     {
-        float viewSize = level.transform.parent.GetComponent<RectTransform>().anchoredPosition.y;
+        float levelPositionY = level.transform.parent.GetComponent<RectTransform>().anchoredPosition.y;
         
-        var canvasHeight = FindObjectOfType<Canvas>().GetComponent<RectTransform>().sizeDelta.y / 2;
-        float containerPos = -viewSize + canvasHeight - 100;
+        var halfCanvasHeight = FindObjectOfType<Canvas>().GetComponent<RectTransform>().sizeDelta.y / 2;
+        float containerPos = -levelPositionY + halfCanvasHeight - 100;
 
         // Positive results mean the slot is already on the first screen, so the scroll position is
         // left unchanged.

@@ -594,11 +594,11 @@ public class WordsUiController : MonoBehaviour, IWordsUiHandler
         // The letter comes from the alphabet of the current localization language.
         lifeSpecial.SetLetter(StringResources.Alphabet[Localization.Instance.CurrentLanguage].GetRandomCharacter().ToString(), parameters.FallSpeed);
         lifeSpecial.transform.position = wordsSpawnPoint.position;
-        var numberSpecialRectTransform = lifeSpecial.GetComponent<RectTransform>();
-        var numberSpecialWidth = numberSpecialRectTransform.sizeDelta.x;
+        var lifeSpecialRectTransform = lifeSpecial.GetComponent<RectTransform>();
+        var lifeSpecialWidth = lifeSpecialRectTransform.sizeDelta.x;
         var maxWidth = wordsContainer.GetComponent<RectTransform>().rect.width;
-        var offsetX = RandomOffset(maxWidth, numberSpecialWidth);
-        numberSpecialRectTransform.anchoredPosition = new Vector2(offsetX, numberSpecialRectTransform.anchoredPosition.y);
+        var offsetX = RandomOffset(maxWidth, lifeSpecialWidth);
+        lifeSpecialRectTransform.anchoredPosition = new Vector2(offsetX, lifeSpecialRectTransform.anchoredPosition.y);
         lifeSpecial.RemoveSpecial = () => {
             lifeSpecials.Remove(lifeSpecial);
             DestroyImmediate(lifeSpecial.gameObject);
@@ -677,8 +677,8 @@ public class WordsUiController : MonoBehaviour, IWordsUiHandler
         }
         else if (isMaliciousWord)
         {
-            var maliciousWordIndex = UnityEngine.Random.Range(0, wordView.Letters.Count);
-            (wordView as MaliciousWordView).SetMaliciousBubble(maliciousWordIndex, maliciousLetterSprite);
+            var maliciousLetterIndex = UnityEngine.Random.Range(0, wordView.Letters.Count);
+            (wordView as MaliciousWordView).SetMaliciousBubble(maliciousLetterIndex, maliciousLetterSprite);
         }
         wordView.RemoveWord += () => {
             wordViews.Remove(wordView);
