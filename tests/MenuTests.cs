@@ -31,7 +31,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void J1_FirstStartAndLevelMap()
+    public void FirstStartAndLevelMap()
     {
         List<Level> levels = Data().Levels;
         Assert.Equal(10, levels.Count);
@@ -51,7 +51,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void J2_LevelInfoAndPlay()
+    public void LevelInfoAndPlay()
     {
         CompleteLevels(1);
         Run("tap Canvas OnPlayButton", "tap Pos_0/levelView StartLevel");
@@ -69,7 +69,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void J3_LevelStatistics()
+    public void LevelStatistics()
     {
         CompleteLevels(1, 2);
         Run("tap Canvas OnPlayButton", "tap Pos_0/levelView StartLevel", "tap levelInfoPopup ShowStats");
@@ -87,7 +87,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void J4_LevelPages()
+    public void LevelPages()
     {
         CompleteLevels(10);
         List<Level> levels = Data().Levels;
@@ -108,7 +108,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void J5_Settings()
+    public void Settings()
     {
         Run("tap Canvas SettingsPressed");
         Dropdown dropdown = Engine.Find("languagesDropdown").GetComponent<Dropdown>();
@@ -148,7 +148,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void J6_Help()
+    public void Help()
     {
         Run("tap Canvas HelpPressed");
         var pages = (RectTransform)Engine.Find("helpPopup/scroll/pages").transform;
@@ -172,7 +172,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void J7_InfoPopup()
+    public void InfoPopup()
     {
         Run("tap Canvas ShowInfo");
         Assert.Contains("infoPopup/about", Screen());
@@ -182,7 +182,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void J8_Store()
+    public void Store()
     {
         Run("tap Canvas OpenStoreDialog");
         Assert.Contains("confirmPopup/text: \"Remove the ads?\"", Screen());
@@ -211,7 +211,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void J9_BackKeyInTheMenu()
+    public void BackKeyInTheMenu()
     {
         CompleteLevels(1);
         Run("tap Canvas HelpPressed", "tap Canvas SettingsPressed", "key Escape");
@@ -238,7 +238,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void J11_Backgrounds()
+    public void Backgrounds()
     {
         Assert.Contains("background: [tallBackground]", Screen());
         Scenes.Aspect = 0.75f;

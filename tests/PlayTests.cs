@@ -6,7 +6,7 @@ using Xunit;
 public class PlayTests : GameTest
 {
     [Fact]
-    public void J12_PlayingALevelToTheWin()
+    public void PlayingALevelToTheWin()
     {
         using (DataContext db = Data())
         {
@@ -65,7 +65,7 @@ public class GameSceneTests : GameTest
     }
 
     [Fact]
-    public void J10_Share()
+    public void Share()
     {
         OpenLevel(1);
         PlayToWin();
@@ -74,7 +74,7 @@ public class GameSceneTests : GameTest
     }
 
     [Fact]
-    public void J13_LosingLives()
+    public void LosingLives()
     {
         OpenLevel(1);
         WaitForLifes("2");
@@ -100,7 +100,7 @@ public class GameSceneTests : GameTest
     }
 
     [Fact]
-    public void J14_GameOverActions()
+    public void GameOverActions()
     {
         OpenLevel(1);
         PlayToWin();
@@ -132,7 +132,7 @@ public class GameSceneTests : GameTest
     }
 
     [Fact]
-    public void J15_Pause()
+    public void Pause()
     {
         OpenLevel(1);
         Run("tap Canvas OnBackToMenu");
@@ -156,7 +156,7 @@ public class GameSceneTests : GameTest
     }
 
     [Fact]
-    public void J16_ParagraphLevels()
+    public void ParagraphLevels()
     {
         Change<Paragraph>(p => p.FromLevel = p.FromLevel == 4 ? 1 : p.FromLevel);
         List<string> paragraphs = Data().Paragraphs.Where(p => p.FromLevel == 1).Select(p => p.Text).ToList();
@@ -170,7 +170,7 @@ public class GameSceneTests : GameTest
     }
 
     [Fact]
-    public void J17_Specials()
+    public void Specials()
     {
         // Pop-all on every word after the first, no malicious (whose test is the reverse).
         Change<SpecialParameters>(p => p.TimeInterval = 0);
@@ -224,7 +224,7 @@ public class GameSceneTests : GameTest
     }
 
     [Fact]
-    public void J18_TimeTrial()
+    public void TimeTrial()
     {
         Run("tap Canvas OnPlayButton", "tap trialLevelView StartLevel");
         Assert.DoesNotContain("trialLevelInfoPopup/statsButton", Screen());
@@ -254,7 +254,7 @@ public class GameSceneTests : GameTest
     }
 
     [Fact]
-    public void J19_Voice()
+    public void Voice()
     {
         OpenLevel(1);
         string first = CurrentWord().Word.Text;
@@ -264,7 +264,7 @@ public class GameSceneTests : GameTest
     }
 
     [Fact]
-    public void J20_Keyboard()
+    public void Keyboard()
     {
         OpenLevel(1);
         Run("tap keyboardButton FakeClick");

@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The rules the jobs rest on, related cases together.
+/// The rules that play rests on, related cases together.
 /// </summary>
 public class RuleTests : GameTest
 {

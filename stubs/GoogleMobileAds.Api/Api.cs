@@ -1,4 +1,4 @@
-// Stand-in for the ads SDK's types that src/GoogleMobileAds/Common names; no job calls them.
+// Stand-in for the ads SDK's types that src/GoogleMobileAds/Common names; the game calls none of them.
 using System;
 
 namespace GoogleMobileAds.Api
